@@ -333,7 +333,7 @@ namespace flacattack
 
 				// move cue sheet to new directory (overwriting as necessary)
 
-				string newCueFile = flacHDFolder + "\\" + cueFilename + ".cue";
+				string newCueFile = flacHDFolder + Path.DirectorySeparatorChar + cueFilename + ".cue";
 				// File.Move throws if the target already exists, so any old copy is deleted first.
 				if (File.Exists (newCueFile)) {
 					File.Delete (newCueFile);
@@ -351,7 +351,7 @@ namespace flacattack
 
 				// name of new file
 
-				string newFlacFile = sourceDirectory + "\\" + flacHDFilename + ".flac";
+				string newFlacFile = sourceDirectory + Path.DirectorySeparatorChar + flacHDFilename + ".flac";
 
 				// call flac executable
 
@@ -374,7 +374,7 @@ namespace flacattack
 				command += " \"" + source + "\"";
 
 
-				string finalFlac = flacHDFolder + "\\" + flacHDFilename + ".flac";
+				string finalFlac = flacHDFolder + Path.DirectorySeparatorChar + flacHDFilename + ".flac";
 				// The old final image is removed before encoding. The new file is written into the
 				// source directory and then moved here, and File.Move would fail if the target
 				// existed.
@@ -446,7 +446,7 @@ namespace flacattack
 
 						// The tag tool is run over the whole MP3 folder with a wildcard after
 						// mp3gain.
-						string tagCommand = "--force id3v1 --force apev2 \"" + lameHDFolder + "\\*.mp3\"";
+						string tagCommand = "--force id3v1 --force apev2 \"" + lameHDFolder + Path.DirectorySeparatorChar + "*.mp3\"";
 						callExe (tagExe, tagCommand, "");
 					}
 				}
@@ -607,8 +607,8 @@ namespace flacattack
 
 				// find log file and move it and rename it
 
-				string tempLogFile = sourceDirectory + "\\" + getLogFilename (inputAlbum);
-				string finalLogFile = flacLogFolder + "\\" + flacLogFilename + ".log";
+				string tempLogFile = sourceDirectory + Path.DirectorySeparatorChar + getLogFilename (inputAlbum);
+				string finalLogFile = flacLogFolder + Path.DirectorySeparatorChar + flacLogFilename + ".log";
 
 				if (File.Exists (tempLogFile)) {
 					if (flacLogMove == "y") {
@@ -628,37 +628,37 @@ namespace flacattack
 							if (!Directory.Exists (mp3LogFolder)) {
 								Directory.CreateDirectory (mp3LogFolder);
 							}
-							if (File.Exists (mp3LogFolder + "\\" + mp3LogFilename + ".log")) {
-								File.Delete (mp3LogFolder + "\\" + mp3LogFilename + ".log");
+							if (File.Exists (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log")) {
+								File.Delete (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 							}
-							File.Copy (finalLogFile, mp3LogFolder + "\\" + mp3LogFilename + ".log");
+							File.Copy (finalLogFile, mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 						}
 						if (useMppenc == "y" && mpcLogMove == "y") {
 							if (!Directory.Exists (mpcLogFolder)) {
 								Directory.CreateDirectory (mpcLogFolder);
 							}
-							if (File.Exists (mpcLogFolder + "\\" + mpcLogFilename + ".log")) {
-								File.Delete (mpcLogFolder + "\\" + mpcLogFilename + ".log");
+							if (File.Exists (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log")) {
+								File.Delete (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 							}
-							File.Copy (finalLogFile, mpcLogFolder + "\\" + mpcLogFilename + ".log");
+							File.Copy (finalLogFile, mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 						}
 						if (useOggenc == "y" && oggLogMove == "y") {
 							if (!Directory.Exists (oggLogFolder)) {
 								Directory.CreateDirectory (oggLogFolder);
 							}
-							if (File.Exists (oggLogFolder + "\\" + oggLogFilename + ".log")) {
-								File.Delete (oggLogFolder + "\\" + oggLogFilename + ".log");
+							if (File.Exists (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log")) {
+								File.Delete (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 							}
-							File.Copy (finalLogFile, oggLogFolder + "\\" + oggLogFilename + ".log");
+							File.Copy (finalLogFile, oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 						}
 						if (useFaac == "y" && aacLogMove == "y") {
 							if (!Directory.Exists (aacLogFolder)) {
 								Directory.CreateDirectory (aacLogFolder);
 							}
-							if (File.Exists (aacLogFolder + "\\" + aacLogFilename + ".log")) {
-								File.Delete (aacLogFolder + "\\" + aacLogFilename + ".log");
+							if (File.Exists (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log")) {
+								File.Delete (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 							}
-							File.Copy (finalLogFile, aacLogFolder + "\\" + aacLogFilename + ".log");
+							File.Copy (finalLogFile, aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 						}
 					} else {
 						File.Delete (tempLogFile);
@@ -686,37 +686,37 @@ namespace flacattack
 								if (!Directory.Exists (mp3LogFolder)) {
 									Directory.CreateDirectory (mp3LogFolder);
 								}
-								if (File.Exists (mp3LogFolder + "\\" + mp3LogFilename + ".log")) {
-									File.Delete (mp3LogFolder + "\\" + mp3LogFilename + ".log");
+								if (File.Exists (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log")) {
+									File.Delete (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 								}
-								File.Copy (finalLogFile, mp3LogFolder + "\\" + mp3LogFilename + ".log");
+								File.Copy (finalLogFile, mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 							}
 							if (useMppenc == "y" && mpcLogMove == "y") {
 								if (!Directory.Exists (mpcLogFolder)) {
 									Directory.CreateDirectory (mpcLogFolder);
 								}
-								if (File.Exists (mpcLogFolder + "\\" + mpcLogFilename + ".log")) {
-									File.Delete (mpcLogFolder + "\\" + mpcLogFilename + ".log");
+								if (File.Exists (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log")) {
+									File.Delete (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 								}
-								File.Copy (finalLogFile, mpcLogFolder + "\\" + mpcLogFilename + ".log");
+								File.Copy (finalLogFile, mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 							}
 							if (useOggenc == "y" && oggLogMove == "y") {
 								if (!Directory.Exists (oggLogFolder)) {
 									Directory.CreateDirectory (oggLogFolder);
 								}
-								if (File.Exists (oggLogFolder + "\\" + oggLogFilename + ".log")) {
-									File.Delete (oggLogFolder + "\\" + oggLogFilename + ".log");
+								if (File.Exists (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log")) {
+									File.Delete (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 								}
-								File.Copy (finalLogFile, oggLogFolder + "\\" + oggLogFilename + ".log");
+								File.Copy (finalLogFile, oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 							}
 							if (useFaac == "y" && aacLogMove == "y") {
 								if (!Directory.Exists (aacLogFolder)) {
 									Directory.CreateDirectory (aacLogFolder);
 								}
-								if (File.Exists (aacLogFolder + "\\" + aacLogFilename + ".log")) {
-									File.Delete (aacLogFolder + "\\" + aacLogFilename + ".log");
+								if (File.Exists (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log")) {
+									File.Delete (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 								}
-								File.Copy (finalLogFile, aacLogFolder + "\\" + aacLogFilename + ".log");
+								File.Copy (finalLogFile, aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 							}
 						}
 					} else {
@@ -796,7 +796,7 @@ namespace flacattack
 
 						// move cue sheet to new directory (overwriting as necessary)
 
-						finalCueFile = flacHDFolder + "\\" + cueFilename + ".cue";
+						finalCueFile = flacHDFolder + Path.DirectorySeparatorChar + cueFilename + ".cue";
 						if (File.Exists (finalCueFile)) {
 							File.Delete (finalCueFile);
 						}
@@ -851,7 +851,7 @@ namespace flacattack
 
 				// The cue path is rebuilt on every track. Later tracks rewrite the copy made by
 				// track 1 to add their own FILE name.
-				finalCueFile = flacHDFolder + "\\" + cueFilename + ".cue";
+				finalCueFile = flacHDFolder + Path.DirectorySeparatorChar + cueFilename + ".cue";
 
 				// The per-track file name always uses the track's own artist, even on a "Various"
 				// disc. Only folders and log names use "Various".
@@ -865,7 +865,7 @@ namespace flacattack
 					fixCue2 (finalCueFile, characters);
 
 				// call executable now!
-				string finalFlacFile = sourceDirectory + "\\" + flacHDFilename + ".flac";
+				string finalFlacFile = sourceDirectory + Path.DirectorySeparatorChar + flacHDFilename + ".flac";
 
 				string flacCommand = "-o \"" + finalFlacFile + "\"";
 				flacCommand += " -" + flacCompressionLevel;
@@ -889,7 +889,7 @@ namespace flacattack
 					flacCommand += " -T \"comment=" + escapeArgument (flacCommentInput) + "\"";
 
 				flacCommand += " \"" + source + "\"";
-				string finalFlac = flacHDFolder + "\\" + flacHDFilename + ".flac";
+				string finalFlac = flacHDFolder + Path.DirectorySeparatorChar + flacHDFilename + ".flac";
 				if (File.Exists (finalFlac)) {
 					File.Delete (finalFlac);
 				}
@@ -1030,8 +1030,8 @@ namespace flacattack
 				int outCueInfoLength = outCueInfo.Length;
 
 				// find log file and move it and rename it if it exists
-				string tempLogFile = sourceDirectory + "\\" + getLogFilename (inputAlbum);
-				string finalLogFile = flacLogFolder + "\\" + flacLogFilename + ".log";
+				string tempLogFile = sourceDirectory + Path.DirectorySeparatorChar + getLogFilename (inputAlbum);
+				string finalLogFile = flacLogFolder + Path.DirectorySeparatorChar + flacLogFilename + ".log";
 
 				if (trackNumber == outCueInfoLength) {
 					if (File.Exists (tempLogFile)) {
@@ -1048,37 +1048,37 @@ namespace flacattack
 								if (!Directory.Exists (mp3LogFolder)) {
 									Directory.CreateDirectory (mp3LogFolder);
 								}
-								if (File.Exists (mp3LogFolder + "\\" + mp3LogFilename + ".log")) {
-									File.Delete (mp3LogFolder + "\\" + mp3LogFilename + ".log");
+								if (File.Exists (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log")) {
+									File.Delete (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 								}
-								File.Copy (finalLogFile, mp3LogFolder + "\\" + mp3LogFilename + ".log");
+								File.Copy (finalLogFile, mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 							}
 							if (useMppenc == "y" && mpcLogMove == "y") {
 								if (!Directory.Exists (mpcLogFolder)) {
 									Directory.CreateDirectory (mpcLogFolder);
 								}
-								if (File.Exists (mpcLogFolder + "\\" + mpcLogFilename + ".log")) {
-									File.Delete (mpcLogFolder + "\\" + mpcLogFilename + ".log");
+								if (File.Exists (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log")) {
+									File.Delete (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 								}
-								File.Copy (finalLogFile, mpcLogFolder + "\\" + mpcLogFilename + ".log");
+								File.Copy (finalLogFile, mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 							}
 							if (useOggenc == "y" && oggLogMove == "y") {
 								if (!Directory.Exists (oggLogFolder)) {
 									Directory.CreateDirectory (oggLogFolder);
 								}
-								if (File.Exists (oggLogFolder + "\\" + oggLogFilename + ".log")) {
-									File.Delete (oggLogFolder + "\\" + oggLogFilename + ".log");
+								if (File.Exists (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log")) {
+									File.Delete (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 								}
-								File.Copy (finalLogFile, oggLogFolder + "\\" + oggLogFilename + ".log");
+								File.Copy (finalLogFile, oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 							}
 							if (useFaac == "y" && aacLogMove == "y") {
 								if (!Directory.Exists (aacLogFolder)) {
 									Directory.CreateDirectory (aacLogFolder);
 								}
-								if (File.Exists (aacLogFolder + "\\" + aacLogFilename + ".log")) {
-									File.Delete (aacLogFolder + "\\" + aacLogFilename + ".log");
+								if (File.Exists (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log")) {
+									File.Delete (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 								}
-								File.Copy (finalLogFile, aacLogFolder + "\\" + aacLogFilename + ".log");
+								File.Copy (finalLogFile, aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 							}
 						} else {
 							File.Delete (tempLogFile);
@@ -1105,37 +1105,37 @@ namespace flacattack
 									if (!Directory.Exists (mp3LogFolder)) {
 										Directory.CreateDirectory (mp3LogFolder);
 									}
-									if (File.Exists (mp3LogFolder + "\\" + mp3LogFilename + ".log")) {
-										File.Delete (mp3LogFolder + "\\" + mp3LogFilename + ".log");
+									if (File.Exists (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log")) {
+										File.Delete (mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 									}
-									File.Copy (finalLogFile, mp3LogFolder + "\\" + mp3LogFilename + ".log");
+									File.Copy (finalLogFile, mp3LogFolder + Path.DirectorySeparatorChar + mp3LogFilename + ".log");
 								}
 								if (useMppenc == "y" && mpcLogMove == "y") {
 									if (!Directory.Exists (mpcLogFolder)) {
 										Directory.CreateDirectory (mpcLogFolder);
 									}
-									if (File.Exists (mpcLogFolder + "\\" + mpcLogFilename + ".log")) {
-										File.Delete (mpcLogFolder + "\\" + mpcLogFilename + ".log");
+									if (File.Exists (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log")) {
+										File.Delete (mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 									}
-									File.Copy (finalLogFile, mpcLogFolder + "\\" + mpcLogFilename + ".log");
+									File.Copy (finalLogFile, mpcLogFolder + Path.DirectorySeparatorChar + mpcLogFilename + ".log");
 								}
 								if (useOggenc == "y" && oggLogMove == "y") {
 									if (!Directory.Exists (oggLogFolder)) {
 										Directory.CreateDirectory (oggLogFolder);
 									}
-									if (File.Exists (oggLogFolder + "\\" + oggLogFilename + ".log")) {
-										File.Delete (oggLogFolder + "\\" + oggLogFilename + ".log");
+									if (File.Exists (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log")) {
+										File.Delete (oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 									}
-									File.Copy (finalLogFile, oggLogFolder + "\\" + oggLogFilename + ".log");
+									File.Copy (finalLogFile, oggLogFolder + Path.DirectorySeparatorChar + oggLogFilename + ".log");
 								}
 								if (useFaac == "y" && aacLogMove == "y") {
 									if (!Directory.Exists (aacLogFolder)) {
 										Directory.CreateDirectory (aacLogFolder);
 									}
-									if (File.Exists (aacLogFolder + "\\" + aacLogFilename + ".log")) {
-										File.Delete (aacLogFolder + "\\" + aacLogFilename + ".log");
+									if (File.Exists (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log")) {
+										File.Delete (aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 									}
-									File.Copy (finalLogFile, aacLogFolder + "\\" + aacLogFilename + ".log");
+									File.Copy (finalLogFile, aacLogFolder + Path.DirectorySeparatorChar + aacLogFilename + ".log");
 								}
 							}
 						} else {
@@ -1181,7 +1181,7 @@ namespace flacattack
 
 						callExe (mp3gainExe, forLoopCommand, "");
 
-						string tagCommand = "--force id3v1 --force apev2 \"" + lameHDFolder + "\\*.mp3\"";
+						string tagCommand = "--force id3v1 --force apev2 \"" + lameHDFolder + Path.DirectorySeparatorChar + "*.mp3\"";
 						callExe (tagExe, tagCommand, "");
 					}
 
@@ -1194,7 +1194,7 @@ namespace flacattack
 					if (useVorbisgain == "y" && useOggenc == "y") {
 						// vorbisgain gets a wildcard path here, while image mode passes the folder
 						// itself.
-						string forLoopCommand = vorbisgainFinalCommand + " \"" + oggencHDFolder + "\\*.ogg\"";
+						string forLoopCommand = vorbisgainFinalCommand + " \"" + oggencHDFolder + Path.DirectorySeparatorChar + "*.ogg\"";
 						Console.WriteLine ("\n\nApplying replay-gain to oggs. Please wait ...\n");
 						callExe (vorbisgainExe, forLoopCommand, "");
 					}
@@ -1593,7 +1593,7 @@ namespace flacattack
 				if ((folder.Substring (0, 1) == "\\") || (folder.Substring (0, 1) == "/")) {
 					folder = folder.Substring (1);
 				} 
-				folder = folder.Replace ("/", "\\");
+				folder = folder.Replace ('/', Path.DirectorySeparatorChar);
 			}
 			return folder;
 		}
@@ -1638,7 +1638,7 @@ namespace flacattack
 
 			// determine final filename
 			string finalFilename = replaceVariables (encoderFilename, filenameInfo [0], filenameInfo [1], filenameInfo [2], filenameInfo [3], filenameInfo [4], filenameInfo [5]);
-			string finalEncoding = encoderFolder + "\\" + finalFilename + extension;
+			string finalEncoding = encoderFolder + Path.DirectorySeparatorChar + finalFilename + extension;
 
 			// if the final mp3 exists, clear it first
 			if (File.Exists (finalEncoding)) {
@@ -1678,7 +1678,7 @@ namespace flacattack
 				// create final filename
 				string finalFilename = replaceVariables (encoderFilename, filenameInfo [0], filenameInfo [1], titles [track - 1], tracknumber, filenameInfo [2], filenameInfo [3]);
 
-				string finalEncoding = encoderFolder + "\\" + finalFilename + extension;
+				string finalEncoding = encoderFolder + Path.DirectorySeparatorChar + finalFilename + extension;
 
 				if (File.Exists (finalEncoding)) {
 					File.Delete (finalEncoding);
