@@ -1384,12 +1384,10 @@ namespace flacattack
 			sr.Close ();
 
 			string line = "";
-			int found;
+			int found = 0;
 
 			foreach (string element2 in original) {
 				line = element2;
-				// found is reset on every line, so the found == 0 test never excludes a line.
-				found = 0;
 				if ((line.IndexOf ("FILE") != -1) && (line.IndexOf (originalSource) != -1) && (found == 0)) {
 					int firstQuote = line.IndexOf ("\"");
 					int secondQuote = line.IndexOf ("\"", firstQuote + 1);
