@@ -16,8 +16,9 @@ public sealed class Rig : IDisposable
 		+ "FILE \"01.wav\" WAVE\n  TRACK 01 AUDIO\n    TITLE \"First Song\"\n    INDEX 01 00:00:00\n"
 		+ "FILE \"02.wav\" WAVE\n  TRACK 02 AUDIO\n    TITLE \"Second Song\"\n    INDEX 01 00:00:00\n";
 
-	// the lossy encoders and their gain tools switched off
-	public static readonly string[] FlacOnly = { "MP3_INFO.USE=n", "MPC_INFO.USE=n", "OGG_INFO.USE=n", "AAC_INFO.USE=n" };
+	// the lossy encoders, their gain tools and the tag tool switched off
+	public static readonly string[] FlacOnly = { "MP3_INFO.USE=n", "MPC_INFO.USE=n", "OGG_INFO.USE=n", "AAC_INFO.USE=n", "MP3GAIN_INFO.USE=n",
+		"REPLAYGAIN_INFO.USE=n", "VORBISGAIN_INFO.USE=n", "AACGAIN_INFO.USE=n", "TAG_INFO.EMBED_CUE=n", "TAG_INFO.EMBED_LOG=n" };
 
 	public Rig ()
 	{
@@ -78,8 +79,12 @@ public sealed class Rig : IDisposable
 		return output + err.Result;
 	}
 
-	// the value of a FLAC comment
-	public string FlacTag (string flac, string name) => Exec ("metaflac", "--show-tag=" + name, Path2 (flac)).Trim ();
+	// the value of a FLAC comment, or "" when it is missing
+	public string FlacTag (string flac, string name)
+	{
+		string line = Exec ("metaflac", "--show-tag=" + name, Path2 (flac)).Trim ();
+		return line.Substring (line.IndexOf ('=') + 1);
+	}
 
 	// every tag of an MP3, MPC, Ogg or MP4 file as NAME=value lines, read with mutagen
 	public string Tags (string file) => Exec ("/usr/bin/python3", "-c",
