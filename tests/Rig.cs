@@ -86,9 +86,10 @@ public sealed class Rig : IDisposable
 		return line.Substring (line.IndexOf ('=') + 1);
 	}
 
-	// every tag of an MP3, MPC, Ogg or MP4 file as NAME=value lines, read with mutagen
-	public string Tags (string file) => Exec ("/usr/bin/python3", "-c",
-		"import sys, mutagen; print('\\n'.join('%s=%s' % (k, v) for k, v in mutagen.File(sys.argv[1]).tags.items()))", Path2 (file));
+	// what mutagen reads of an audio file: its stream (with MPC gain), its tags as NAME=value
+	// lines, and an APEv2 tag where there is one beside them
+	public string Tags (string file) => Exec ("/usr/bin/python3", "-c", "import sys, mutagen, mutagen.apev2\n"
+		+ "print(mutagen.File(sys.argv[1]).pprint())\ntry: print(mutagen.apev2.APEv2(sys.argv[1]).pprint())\nexcept Exception: pass", Path2 (file));
 
 	public void Dispose ()
 	{

@@ -1,0 +1,53 @@
+using System.IO;
+using Xunit;
+
+// per-track mode with every lossy encoder and gain tool of the shipped ini
+public class LossyTests
+{
+	static readonly string[] Copies = { "mp3/Test Artist/Test Album/0{0}.mp3", "mpc/Test Artist/Test Album/0{0}.mpc",
+		"ogg/Test Artist/Test Album/0{0}.ogg", "aac/Test Artist/Test Album/0{0}.m4a" };
+
+	static Rig rip ()
+	{
+		var rig = new Rig ();
+		rig.Wav ("01.wav", 2);
+		rig.Wav ("02.wav", 2, 660);
+		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.cue"), Rig.Cue);
+		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.log"), "rip log\n");
+		return rig;
+	}
+
+	static string copy (int n, int format) => "out/" + string.Format (Copies [format], n + (n == 1 ? " - First Song" : " - Second Song"));
+
+	[Fact]
+	public void EachEncoderMakesATaggedCopy ()
+	{
+		using var rig = rip ();
+		rig.Track (rig.Ini (), 1, "First Song");
+		Assert.Contains ("TIT2=First Song", rig.Tags (copy (1, 0)));
+		Assert.Contains ("Title=First Song", rig.Tags (copy (1, 1)));
+		Assert.Contains ("title=First Song", rig.Tags (copy (1, 2)));
+		string aac = rig.Tags (copy (1, 3));
+		Assert.Contains ("©nam=First Song", aac);
+		Assert.Contains ("trkn=(1, 0)", aac);
+	}
+
+	[Fact]
+	public void LastTrackAppliesGainToEveryFormatAndCopiesTheLog ()
+	{
+		using var rig = rip ();
+		string ini = rig.Ini ();
+		rig.Track (ini, 1, "First Song");
+		rig.Track (ini, 2, "Second Song");
+		for (int n = 1; n <= 2; n++) {
+			string mp3 = rig.Tags (copy (n, 0));
+			Assert.Contains ("REPLAYGAIN_TRACK_GAIN=", mp3);
+			Assert.Contains ("Title=" + (n == 1 ? "First Song" : "Second Song"), mp3);
+			Assert.Contains ("Gain: ", rig.Tags (copy (n, 1)));
+			Assert.Contains ("REPLAYGAIN_ALBUM_GAIN=", rig.Tags (copy (n, 2)));
+			Assert.Contains ("replaygain_track_gain=", rig.Tags (copy (n, 3)));
+		}
+		foreach (string format in new[] { "mp3", "mpc", "ogg", "aac" })
+			Assert.Equal ("rip log\n", File.ReadAllText (rig.Path2 ("out/" + format + "/Test Artist/Test Album/Test Album.log")));
+	}
+}
