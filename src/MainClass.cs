@@ -272,12 +272,11 @@ namespace flacattack
 
 				// get cue filename of source directory
 				string[] cueFile = findFile (sourceDirectory, "cue");
-				// findFile returns an empty array when there is no cue file, and indexing it
-				// throws before this message can be shown. When cue files do exist, the first one
-				// found is used.
-				if (File.Exists (cueFile[0])) {
+				// findFile returns an empty array when there is no cue file. When cue files do
+				// exist, the first one found is used.
+				if (cueFile.Length != 0 && File.Exists (cueFile[0])) {
 				} else {
-					Console.WriteLine ("Could not find the cue file: " + cueFile);
+					Console.WriteLine ("Could not find the cue file: " + sourceDirectory + Path.DirectorySeparatorChar + "*.cue");
 					Console.ReadLine ();
 					return;
 				}
@@ -401,8 +400,8 @@ namespace flacattack
 				if (useLame == "y") {
 					// Title and track number are left open here and filled per track by
 					// encodeLossyImage. The quote opened after --tt is closed at the start of
-					// lameOptions2. If the title tag is off, no quote is opened, and the per-track
-					// title is still inserted as loose text.
+					// lameOptions2. If the title tag is off, no quote is opened and no title is
+					// inserted.
 					string lameOptions1 = lameCompressionLevel + " " + lameOtherOptions;
 					string lameOptions2 = "";
 					string lameOptions3 = "";
@@ -1701,12 +1700,13 @@ namespace flacattack
 				// call encoder
 				string[] encoderCommands = new string[7];
 				encoderCommands [0] = encoderOptions1;
-				// The title is escaped here because it is inserted inside a quote that the
-				// caller's option pieces opened.
-				encoderCommands [1] = escapeArgument (titles [track - 1]);
+				// The title goes only inside a quote that the caller's option pieces opened, that
+				// is where the next piece starts by closing it, and is escaped there.
+				encoderCommands [1] = encoderOptions2.StartsWith ("\"") ? escapeArgument (titles [track - 1]) : "";
 				encoderCommands [2] = encoderOptions2;
-				// The track number is inserted raw. It is always digits built just above.
-				encoderCommands [3] = tracknumber;
+				// The track number is inserted raw, in the same way. It is always digits built
+				// just above.
+				encoderCommands [3] = encoderOptions3.StartsWith ("\"") ? tracknumber : "";
 				encoderCommands [4] = encoderOptions3;
 				encoderCommands [5] = finalEncoding;
 				encoderCommands [6] = encoderOptions4;
