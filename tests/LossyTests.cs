@@ -7,22 +7,12 @@ public class LossyTests
 	static readonly string[] Copies = { "mp3/Test Artist/Test Album/0{0}.mp3", "mpc/Test Artist/Test Album/0{0}.mpc",
 		"ogg/Test Artist/Test Album/0{0}.ogg", "aac/Test Artist/Test Album/0{0}.m4a" };
 
-	static Rig rip ()
-	{
-		var rig = new Rig ();
-		rig.Wav ("01.wav", 2);
-		rig.Wav ("02.wav", 2, 660);
-		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.cue"), Rig.Cue);
-		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.log"), "rip log\n");
-		return rig;
-	}
-
 	static string copy (int n, int format) => "out/" + string.Format (Copies [format], n + (n == 1 ? " - First Song" : " - Second Song"));
 
 	[Fact]
 	public void EachEncoderMakesATaggedCopy ()
 	{
-		using var rig = rip ();
+		using var rig = Rig.TwoTracks ();
 		rig.Track (rig.Ini (), 1, "First Song");
 		Assert.Contains ("TIT2=First Song", rig.Tags (copy (1, 0)));
 		Assert.Contains ("Title=First Song", rig.Tags (copy (1, 1)));
@@ -35,7 +25,7 @@ public class LossyTests
 	[Fact]
 	public void LastTrackAppliesGainToEveryFormatAndCopiesTheLog ()
 	{
-		using var rig = rip ();
+		using var rig = Rig.TwoTracks ();
 		string ini = rig.Ini ();
 		rig.Track (ini, 1, "First Song");
 		rig.Track (ini, 2, "Second Song");

@@ -25,6 +25,17 @@ public sealed class Rig : IDisposable
 		Directory.CreateDirectory (Rip);
 	}
 
+	// a two-track rip: 01.wav, 02.wav, the cue and the log
+	public static Rig TwoTracks (string cue = Cue)
+	{
+		var rig = new Rig ();
+		rig.Wav ("01.wav", 2);
+		rig.Wav ("02.wav", 2, 660);
+		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.cue"), cue);
+		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.log"), "rip log\n");
+		return rig;
+	}
+
 	public string Path2 (string relative) => Path.Combine (Dir, relative);
 
 	// writes src/flacattack.ini with the stand-ins' paths made absolute and SECTION.KEY=value

@@ -7,20 +7,10 @@ public class TrackTests
 {
 	const string Folder = "out/flac/Test Artist/Test Album/";
 
-	static Rig twoTracks (string cue = Rig.Cue)
-	{
-		var rig = new Rig ();
-		rig.Wav ("01.wav", 2);
-		rig.Wav ("02.wav", 2, 660);
-		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.cue"), cue);
-		File.WriteAllText (Path.Combine (rig.Rip, "Test Album.log"), "rip log\n");
-		return rig;
-	}
-
 	[Fact]
 	public void TwoTracksMakeTaggedFlacsCueLogAndGain ()
 	{
-		using var rig = twoTracks ();
+		using var rig = Rig.TwoTracks ();
 		string ini = rig.Ini (Rig.FlacOnly);
 		rig.Track (ini, 1, "First Song");
 		Assert.False (File.Exists (Path.Combine (rig.Rip, "01.wav")));
@@ -44,7 +34,7 @@ public class TrackTests
 	[Fact]
 	public void LastTrackDeletesCueAndLogWhenAsked ()
 	{
-		using var rig = twoTracks ();
+		using var rig = Rig.TwoTracks ();
 		string ini = rig.Ini (Rig.FlacOnly.Concat (new[] { "TAG_INFO.DELETE_CUE=y", "TAG_INFO.DELETE_LOG=y" }).ToArray ());
 		rig.Track (ini, 1, "First Song");
 		Assert.True (File.Exists (rig.Path2 (Folder + "Test Album.cue")));
@@ -56,7 +46,7 @@ public class TrackTests
 	[Fact]
 	public void VariousCompilationSharesOneFolder ()
 	{
-		using var rig = twoTracks (Rig.Cue.Replace ("PERFORMER \"Test Artist\"", "PERFORMER \"Various\""));
+		using var rig = Rig.TwoTracks (Rig.Cue.Replace ("PERFORMER \"Test Artist\"", "PERFORMER \"Various\""));
 		string ini = rig.Ini (Rig.FlacOnly.Concat (new[] { "FLAC_INFO.FILENAME=%artist - %title", "LOG_INFO.FLAC_LOG_FILENAME=%artist" }).ToArray ());
 		rig.Track (ini, 1, "First Song", "Artist One");
 		rig.Track (ini, 2, "Second Song", "Artist Two");
@@ -72,7 +62,7 @@ public class TrackTests
 	[InlineData ("n", "01 - What_ Yes,No- Maybe.flac")]
 	public void ForbiddenCharactersAreReplaced (string matchEac, string expected)
 	{
-		using var rig = twoTracks ();
+		using var rig = Rig.TwoTracks ();
 		string ini = rig.Ini (Rig.FlacOnly.Append ("REPLACEMENT_INFO.MATCH_EAC=" + matchEac).ToArray ());
 		rig.Track (ini, 1, "What? Yes/No: Maybe");
 		Assert.Equal ("What? Yes/No: Maybe", rig.FlacTag (Folder + expected, "TITLE"));
@@ -93,7 +83,7 @@ public class TrackTests
 	[Fact]
 	public void OnlyTheTracksOwnFileLineIsRewritten ()
 	{
-		using var rig = twoTracks (Rig.Cue.Replace ("01.wav", "Intro.wav").Replace ("02.wav", "Intro (Reprise).wav"));
+		using var rig = Rig.TwoTracks (Rig.Cue.Replace ("01.wav", "Intro.wav").Replace ("02.wav", "Intro (Reprise).wav"));
 		File.Move (Path.Combine (rig.Rip, "01.wav"), Path.Combine (rig.Rip, "Intro.wav"));
 		rig.Run (rig.Ini (Rig.FlacOnly), Path.Combine (rig.Rip, "Intro.wav"), "Test Artist", "Intro", "Test Album", "2005", "1", "Rock", "Intro.wav");
 		var fileLines = File.ReadAllLines (rig.Path2 (Folder + "Test Album.cue")).Where (l => l.StartsWith ("FILE"));
