@@ -4,10 +4,11 @@ using Xunit;
 // per-track mode with every lossy encoder and gain tool of the shipped ini
 public class LossyTests
 {
-	static readonly string[] Copies = { "mp3/Test Artist/Test Album/0{0}.mp3", "mpc/Test Artist/Test Album/0{0}.mpc",
-		"ogg/Test Artist/Test Album/0{0}.ogg", "aac/Test Artist/Test Album/0{0}.m4a" };
+	static readonly string[] Formats = { "mp3", "mpc", "ogg", "aac" };
 
-	static string copy (int n, int format) => "out/" + string.Format (Copies [format], n + (n == 1 ? " - First Song" : " - Second Song"));
+	// track n's copy in the folder of Formats [format]
+	static string copy (int n, int format) => "out/" + Formats [format] + "/Test Artist/Test Album/0" + n
+		+ (n == 1 ? " - First Song." : " - Second Song.") + (format == 3 ? "m4a" : Formats [format]);
 
 	[Fact]
 	public void EachEncoderMakesATaggedCopy ()
@@ -37,7 +38,7 @@ public class LossyTests
 			Assert.Contains ("REPLAYGAIN_ALBUM_GAIN=", rig.Tags (copy (n, 2)));
 			Assert.Contains ("replaygain_track_gain=", rig.Tags (copy (n, 3)));
 		}
-		foreach (string format in new[] { "mp3", "mpc", "ogg", "aac" })
+		foreach (string format in Formats)
 			Assert.Equal ("rip log\n", File.ReadAllText (rig.Path2 ("out/" + format + "/Test Artist/Test Album/Test Album.log")));
 	}
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -45,10 +44,9 @@ public sealed class Rig : IDisposable
 		var lines = File.ReadAllLines (Path.Combine (Root, "src", "flacattack.ini"))
 			.Select (l => l.Replace ("=stubs/", "=" + Root + "/stubs/")).ToList ();
 		foreach (string o in overrides) {
-			string section = o.Substring (0, o.IndexOf ('.')), key = o.Substring (section.Length + 1, o.IndexOf ('=') - section.Length - 1);
-			int start = lines.IndexOf ("[" + section + "]");
-			int at = lines.FindIndex (start, l => l.StartsWith (key + "="));
-			lines [at] = o.Substring (section.Length + 1);
+			string setting = o.Substring (o.IndexOf ('.') + 1), key = setting.Substring (0, setting.IndexOf ('=') + 1);
+			int at = lines.FindIndex (lines.IndexOf ("[" + o.Substring (0, o.IndexOf ('.')) + "]"), l => l.StartsWith (key));
+			lines [at] = setting;
 		}
 		string path = Path2 ("test.ini");
 		File.WriteAllLines (path, lines);
